@@ -1,0 +1,36 @@
+using System;
+
+namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
+{
+    /// <summary>
+    /// Inclusive bounds check on the value.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = false)]
+    class RangeParameterAttribute : Attribute, IParameter
+    {
+        public readonly int MaxValue;
+        public readonly int MinValue;
+        public readonly bool IsInterger = true;
+
+        public RangeParameterAttribute(int MinValue, int MaxValue, bool IsInterger = true)
+        {
+            this.MaxValue = MaxValue;
+            this.MinValue = MinValue;
+            this.IsInterger = IsInterger;
+        }
+
+        public ParameterType Type => ParameterType.Range;
+
+        bool IParameter.IsInterger => IsInterger;
+
+        public bool CheckValue(double value)
+        {
+            // In integer mode the value is truncated first, so 24.9 passes a maximum of 24;
+            // otherwise the comparison is exact.
+            if (IsInterger)
+                return (int)value >= MinValue && (int)value <= MaxValue;
+            else
+                return value >= MinValue && value <= MaxValue;
+        }
+    }
+}

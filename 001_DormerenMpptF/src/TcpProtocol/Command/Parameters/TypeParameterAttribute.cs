@@ -1,0 +1,27 @@
+using System;
+using System.Linq;
+
+namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
+{
+    /// <summary>
+    /// Marks a parameter whose value must equal one of its ParameterType options.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = false)]
+    class TypeParameterAttribute : Attribute, IParameter, ITypeParameter
+    {
+        public IParameterType[] ParameterTypes { get; internal set; }
+        public TypeParameterAttribute()
+        {
+        }
+
+        public ParameterType Type => ParameterType.Type;
+        bool IParameter.IsInterger => true;
+
+        public bool CheckValue(double value)
+        {
+            // The value is truncated to int before comparing, so 1.9 matches option 1. With no
+            // options, every value is rejected.
+            return ParameterTypes?.Any(t => t.Value == (int)value) ?? false;
+        }
+    }
+}
