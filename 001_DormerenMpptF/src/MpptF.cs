@@ -45,17 +45,6 @@ namespace Dormeren.MpptF
         //网关地址
         public IPAddress Gateway { get; set; }
     }
-    //设备信息
-    public class DeviceInfo
-    {
-        //设备名称
-        public string Name { get; set; }
-        //设备WiFi密码
-        public string Password { get; set; }
-        //设备WiFi名称
-        public string SSID { get; set; }
-    }
-
     public class MPPTClient
     {
         // 设备端口

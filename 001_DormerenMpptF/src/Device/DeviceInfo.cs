@@ -29,6 +29,12 @@ namespace Dormeren.MpptF.Device
             /// </summary>
             MPPTINV = 3
         }
+        //设备名称
+        public string Name { get; set; }
+        //设备WiFi密码
+        public string Password { get; set; }
+        //设备WiFi名称
+        public string SSID { get; set; }
         /// <summary>
         /// 设备编码
         /// </summary>

@@ -34,6 +34,10 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Enum
         /// <summary>
         /// 输出短路
         /// </summary>
-        OutputShort = 0x20
+        OutputShort = 0x20,
+        /// <summary>
+        /// 电池过流
+        /// </summary>
+        BatteryOvercurrent = 0x40
     }
 }
