@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Com.Chteam.Agent;
@@ -12,6 +13,20 @@ namespace Dormeren.MpptF.Droid
         public App(IntPtr handle, JniHandleOwnership ownerShip)
             : base(handle, ownerShip)
         {
+        }
+
+        protected override void AttachBaseContext(Context @base)
+        {
+            // 在任何Activity附加之前注册系统语言变更广播
+            base.AttachBaseContext(LanguageUtil.InitAttach(@base, new LanguageChangeReceiver()));
+        }
+
+        class LanguageChangeReceiver : LanguageUtil.LanguageChangeReceiver
+        {
+            public void OnReceive(Context context, Intent intent)
+            {
+                // 系统语言与应用设置的语言一致，无需处理
+            }
         }
 
         public override void OnCreate()

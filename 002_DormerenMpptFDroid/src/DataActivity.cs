@@ -40,18 +40,18 @@ namespace Dormeren.MpptF.Droid
             var fragments = new List<DataFragment>();
             // Type is a flag set; a combined device gets both fragments, MPPT first, which fixes
             // the tab order the index-based code below relies on.
-            if ((DeviceName.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.MPPT) > 0)
+            if ((DeviceName.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.OnlyMPPT) > 0)
             {
                 fragments.Add(new MPPTDataFragment());
             }
 
-            if ((DeviceName.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.INV) > 0)
+            if ((DeviceName.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.OnlyINV) > 0)
             {
                 fragments.Add(new INVDataFragment());
             }
 
             // The tab bar only makes sense with two pages, so any single-type device hides it.
-            if (DeviceName.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.MPPTInv)
+            if (DeviceName.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.MPPTINV)
             {
                 TabButtons.Visibility = Android.Views.ViewStates.Gone;
             }
@@ -75,7 +75,7 @@ namespace Dormeren.MpptF.Droid
         {
             // Index 0 is the state page and 1 the other; this only holds for the two-fragment
             // combined device, the only case where the tabs are visible.
-            if (e == TabButtons.Button.State)
+            if (e == TabButtons.Button.MPPT)
             {
                 if (ViewPager.CurrentItem != 0)
                 {

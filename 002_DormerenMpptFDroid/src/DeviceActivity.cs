@@ -211,7 +211,7 @@ namespace Dormeren.MpptF.Droid
                         }, GetString(Resource.String.btn_cancel), (o, ev) =>
                         {
 
-                        }, hint: device.SSID);
+                        }, defaultValue: device.SSID);
                     }
                 }
             });
@@ -319,7 +319,7 @@ namespace Dormeren.MpptF.Droid
 
                 var deviceName = new Dormeren.MpptF.Device.DeviceInfo(wIFiNetworkInfo.SSID);
                 // Only SSIDs that parse to a known device type open the data screen.
-                if (deviceName.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.UnKnow)
+                if (deviceName.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.NoCPU)
                 {
                     var intent = new Intent(this, typeof(DataActivity));
                     intent.PutExtra(DataActivity.Param_DeviceName, wIFiNetworkInfo.SSID);

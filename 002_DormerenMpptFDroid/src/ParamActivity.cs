@@ -43,19 +43,19 @@ namespace Dormeren.MpptF.Droid
             var views = new List<SettingFragment>();
             // Type is a flag set; a device with both flags gets the charger page first and the
             // inverter page second.
-            if ((DeviceName.Type & DeviceInfo.DeviceType.MPPT) > 0)
+            if ((DeviceName.Type & DeviceInfo.DeviceType.OnlyMPPT) > 0)
             {
                 views.Add(new MPPTParameterSettingFragment());
             }
 
-            if ((DeviceName.Type & DeviceInfo.DeviceType.INV) > 0)
+            if ((DeviceName.Type & DeviceInfo.DeviceType.OnlyINV) > 0)
             {
                 views.Add(new INVParameterSettingFragment());
             }
 
             // The tab switch is only useful with two pages, so it is hidden for a single-type
             // device.
-            if (DeviceName.Type != DeviceInfo.DeviceType.Both)
+            if (DeviceName.Type != DeviceInfo.DeviceType.MPPTINV)
             {
                 TabButtons.Visibility = Android.Views.ViewStates.Gone;
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Dormeren.MpptF.Droid.Properties;
+using Android;
 using ME.Weyye.Hipermission;
 
 namespace Dormeren.MpptF.Droid

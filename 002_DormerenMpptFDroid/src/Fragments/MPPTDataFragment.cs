@@ -8,6 +8,7 @@ using Dormeren.MpptF.TcpProtocol.Command;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Switch = Android.Widget.Switch;
 
 namespace Dormeren.MpptF.Droid.Fragments
 {
@@ -48,11 +49,11 @@ namespace Dormeren.MpptF.Droid.Fragments
 
         Dictionary<WorkStatus, int> WorkStatusDetailMap = new Dictionary<WorkStatus, int>
         {
-            { WorkStatus.Dongbu, Resource.String.workstatus_dongbu },
-            { WorkStatus.Float, Resource.String.workstatus_float },
-            { WorkStatus.Equalizing,  Resource.String.workstatus_equalizing},
-            { WorkStatus.BulkCharge,  Resource.String.workstatus_bulk_Charge},
-            { WorkStatus.ConstantVoltage, Resource.String.workstatus_constant_voltage}
+            { WorkStatus.Off, Resource.String.workstatus_dongbu },
+            { WorkStatus.FloatingCharging, Resource.String.workstatus_float },
+            { WorkStatus.MPPT,  Resource.String.workstatus_equalizing},
+            { WorkStatus.ConstantCurrentCharging,  Resource.String.workstatus_bulk_Charge},
+            { WorkStatus.ConstantVoltageCharging, Resource.String.workstatus_constant_voltage}
         };
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -68,16 +69,16 @@ namespace Dormeren.MpptF.Droid.Fragments
             Switch.Click += Switch_CheckedChange;
             // Asks the device for the current load output state; the switch is enabled only if
             // that query succeeds.
-            MPPTClient.Current.ControlRequest(SwitchParam.Query, Output.Enable).ContinueWith(t =>
+            MPPTClient.Current.ControlRequest(SwitchParam.None, Output.On).ContinueWith(t =>
             {
                 if (t.IsCompletedSuccessfully)
                 {
                     this.Activity.RunOnUiThread(() =>
                     {
                         Switch.Enabled = true;
-                        // The output counts as on only when the device reports State1; any other
+                        // The output counts as on only when the device reports On; any other
                         // value shows as off.
-                        Switch.Checked = t.Result.Switch == Dormeren.MpptF.TcpProtocol.Command.Enum.Switch.State1;
+                        Switch.Checked = t.Result.Switch == Dormeren.MpptF.TcpProtocol.Command.Enum.Switch.On;
                     });
                 }
                 else
@@ -102,11 +103,11 @@ namespace Dormeren.MpptF.Droid.Fragments
         private void Switch_CheckedChange(object sender, EventArgs e)
         {
             // Sends ON or OFF to match the switch position the user just set.
-            MPPTClient.Current.ControlRequest(Switch.Checked ? SwitchParam.ON : SwitchParam.OFF, Output.Enable).ContinueWith(t =>
+            MPPTClient.Current.ControlRequest(Switch.Checked ? SwitchParam.On : SwitchParam.Off, Output.On).ContinueWith(t =>
             {
                 if (t.IsCompletedSuccessfully)
                 {
-                    var result = t.Result.Switch == Dormeren.MpptF.TcpProtocol.Command.Enum.Switch.State1;
+                    var result = t.Result.Switch == Dormeren.MpptF.TcpProtocol.Command.Enum.Switch.On;
                     this.Activity.RunOnUiThread(() =>
                     {
                         // The switch shows the state the device reports back, which may differ
@@ -148,11 +149,11 @@ namespace Dormeren.MpptF.Droid.Fragments
             WorkState = r.WorkState;
             // Runs after the readings are set, so a failed state query leaves new readings with
             // the old switch state.
-            var sr = await MPPTClient.Current.ControlRequest(SwitchParam.Query, Output.Enable);
+            var sr = await MPPTClient.Current.ControlRequest(SwitchParam.None, Output.On);
             this.Activity.RunOnUiThread(() =>
             {
                 Switch.Enabled = true;
-                Switch.Checked = sr.Switch == Dormeren.MpptF.TcpProtocol.Command.Enum.Switch.State1;
+                Switch.Checked = sr.Switch == Dormeren.MpptF.TcpProtocol.Command.Enum.Switch.On;
             });
         }
         protected override int GetErrorCode(Error error)
@@ -165,13 +166,13 @@ namespace Dormeren.MpptF.Droid.Fragments
         /// </summary>
         protected override Dictionary<Error, int> ErrorDetailMap => new Dictionary<Error, int>
         {
-            { Error.Reverse, Resource.String.mppt_reserve },
-            { Error.Hang, Resource.String.mppt_hang },
-            { Error.ShortCircuit, Resource.String.mppt_shortcircuit },
-            { Error.NoBatteryVoltage, Resource.String.mppt_no_battery_voltage },
-            { Error.NoDeviceCommunication, Resource.String.mppt_no_device_communication },
-            { Error.NoInputVoltage, Resource.String.mppt_no_input_voltage },
-            { Error.BatteryMistake, Resource.String.mppt_battery_mistake }
+            { Error.OutputOvercurrent, Resource.String.mppt_reserve },
+            { Error.SystemOverTemperature, Resource.String.mppt_hang },
+            { Error.OutputShort, Resource.String.mppt_shortcircuit },
+            { Error.BatteryUndervoltage, Resource.String.mppt_no_battery_voltage },
+            { Error.BatteryOvercurrent, Resource.String.mppt_no_device_communication },
+            { Error.PVOvervoltage, Resource.String.mppt_no_input_voltage },
+            { Error.BatteryOvervoltage, Resource.String.mppt_battery_mistake }
         };
     }
 }
