@@ -8,145 +8,131 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 
-namespace Android.App
+namespace Android.App;
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ActivityAttribute : Attribute
 {
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ActivityAttribute : Attribute
+    public string Label { get; set; }
+    public bool MainLauncher { get; set; }
+    public bool NoHistory { get; set; }
+    public string Theme { get; set; }
+    public bool AlwaysRetainTaskState { get; set; }
+    public bool ResizeableActivity { get; set; }
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ApplicationAttribute : Attribute { }
+
+public class Application : ContextWrapper
+{
+    internal readonly List<IActivityLifecycleCallbacks> Callbacks = new();
+
+    public Application() { }
+    public Application(IntPtr javaReference, JniHandleOwnership transfer) { }
+
+    public override Context ApplicationContext => this;
+
+    public virtual void OnCreate() { }
+
+    public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Callbacks.Add(callback);
+
+    public interface IActivityLifecycleCallbacks
     {
-        public string Label { get; set; }
-        public bool MainLauncher { get; set; }
-        /// <summary>The activity is finished once another one starts above it.</summary>
-        public bool NoHistory { get; set; }
-        public string Theme { get; set; }
-        public bool AlwaysRetainTaskState { get; set; }
-        public bool ResizeableActivity { get; set; }
+        void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+        void OnActivityDestroyed(Activity activity);
+        void OnActivityPaused(Activity activity);
+        void OnActivityResumed(Activity activity);
+        void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+        void OnActivityStarted(Activity activity);
+        void OnActivityStopped(Activity activity);
+    }
+}
+
+public class Activity : ContextWrapper
+{
+    internal View Content;
+    internal readonly Menu Menu = new();
+    internal bool Resumed, Finishing;
+
+    public Intent Intent { get; set; }
+    public string Title { get; set; }
+    public Application Application => StandIn.App;
+    public IWindowManager WindowManager => Views.WindowManager.Instance;
+    public MenuInflater MenuInflater => new MenuInflater(this);
+
+    // Calls the Application's lifecycle callbacks, as Android's Activity.onCreate does.
+    protected virtual void OnCreate(Bundle savedInstanceState) => Application?.Callbacks.ToList().ForEach(c => c.OnActivityCreated(this, savedInstanceState));
+    protected virtual void OnResume() { }
+    protected virtual void OnPause() { }
+
+    public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
+    public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+    public virtual void OnBackPressed() => Finish();
+    public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
+
+    public void SetContentView(int layoutResID) { Content = LayoutInflater.From(this).Inflate(layoutResID, null); }
+    public T FindViewById<T>(int id) where T : View => Content?.FindViewById<T>(id);
+
+    // Runs at once on the UI thread, else is posted to it.
+    public void RunOnUiThread(Action action) => StandIn.RunOnUiThread(action);
+
+    public void Finish() => StandIn.Finish(this);
+
+    internal void Create() => OnCreate(null);
+    internal void Resume() { Resumed = true; OnResume(); }
+    internal void Pause() { Resumed = false; OnPause(); }
+}
+
+public class Dialog : Java.Lang.Object
+{
+    public Dialog(Context context) { Context = context; }
+
+    public Context Context { get; }
+    public Window Window { get; } = new Window();
+    internal bool Cancelable = true;
+    internal Activity Owner => Context as Activity;
+
+    public void Show() => StandIn.Show(this);
+    public void Dismiss() => StandIn.Hide(this);
+}
+
+public class AlertDialog : Dialog
+{
+    internal string TitleText, Message;
+    internal string[] Items;
+    internal View View;
+    internal EventHandler<DialogClickEventArgs> ItemsHandler;
+    internal (string Text, EventHandler<DialogClickEventArgs> Handler)? Positive, Negative;
+
+    AlertDialog(Context context) : base(context) { }
+
+    // Presses a button (-1 positive, -2 negative) or picks an item (0..), then dismisses the dialog.
+    internal void Click(int which)
+    {
+        var handler = which >= 0 ? ItemsHandler : which == -1 ? Positive?.Handler : Negative?.Handler;
+        handler?.Invoke(this, new DialogClickEventArgs(which));
+        Dismiss();
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute { }
-
-    public class Application : ContextWrapper
+    public class Builder : Java.Lang.Object
     {
-        internal readonly List<IActivityLifecycleCallbacks> Callbacks = new List<IActivityLifecycleCallbacks>();
+        readonly AlertDialog dialog;
 
-        public Application() { }
-        public Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public Builder(Context context) { dialog = new AlertDialog(context); }
 
-        public override Context ApplicationContext => this;
+        public Builder SetTitle(string title) { dialog.TitleText = title; return this; }
+        public Builder SetMessage(string message) { dialog.Message = message; return this; }
+        public Builder SetCancelable(bool cancelable) { dialog.Cancelable = cancelable; return this; }
+        public Builder SetIcon(int iconId) => this;
+        public Builder SetView(View view) { dialog.View = view; return this; }
 
-        public virtual void OnCreate() { }
+        public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { (dialog.Items, dialog.ItemsHandler) = (items, handler); return this; }
 
-        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Callbacks.Add(callback);
+        public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Positive = (text, handler); return this; }
+        public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(dialog.Context.GetString(textId), handler);
+        public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Negative = (text, handler); return this; }
 
-        public interface IActivityLifecycleCallbacks
-        {
-            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
-            void OnActivityDestroyed(Activity activity);
-            void OnActivityPaused(Activity activity);
-            void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
-            void OnActivityStarted(Activity activity);
-            void OnActivityStopped(Activity activity);
-        }
-    }
-
-    public class Activity : ContextWrapper
-    {
-        internal View Content;
-        internal readonly Menu Menu = new Menu();
-        internal bool Resumed, Finishing;
-
-        public Intent Intent { get; set; }
-        public string Title { get; set; }
-        public Application Application => StandIn.App;
-        public IWindowManager WindowManager => Views.WindowManager.Instance;
-        public MenuInflater MenuInflater => new MenuInflater(this);
-
-        /// <summary>Dispatches the Application's lifecycle callbacks, as Android's Activity.onCreate does.</summary>
-        protected virtual void OnCreate(Bundle savedInstanceState) => Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
-        protected virtual void OnResume() => Dispatch(c => c.OnActivityResumed(this));
-        protected virtual void OnPause() => Dispatch(c => c.OnActivityPaused(this));
-        protected virtual void OnDestroy() => Dispatch(c => c.OnActivityDestroyed(this));
-
-        public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public virtual void OnBackPressed() => Finish();
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
-
-        public void SetContentView(int layoutResID) { Content = LayoutInflater.From(this).Inflate(layoutResID, null); }
-        public T FindViewById<T>(int id) where T : View => Content?.FindViewById<T>(id);
-
-        /// <summary>Runs at once on the UI thread, else is posted to it.</summary>
-        public void RunOnUiThread(Action action) => StandIn.RunOnUiThread(action);
-
-        public void Finish() => StandIn.Finish(this);
-
-        internal void Create() => OnCreate(null);
-        internal void Resume() { Resumed = true; OnResume(); }
-        internal void Pause() { Resumed = false; OnPause(); }
-        internal void Destroy() => OnDestroy();
-
-        private void Dispatch(Action<Application.IActivityLifecycleCallbacks> call)
-        {
-            foreach (var callback in Application?.Callbacks.ToArray() ?? new Application.IActivityLifecycleCallbacks[0]) call(callback);
-        }
-    }
-
-    public class Dialog : Java.Lang.Object
-    {
-        public Dialog(Context context) { Context = context; }
-
-        public Context Context { get; }
-        public Window Window { get; } = new Window();
-        internal bool Cancelable = true;
-        internal Activity Owner => Context as Activity;
-
-        public void Show() { if (!StandIn.Dialogs.Contains(this)) StandIn.Dialogs.Add(this); }
-        public void Dismiss() => StandIn.Dialogs.Remove(this);
-    }
-
-    public class AlertDialog : Dialog
-    {
-        internal string TitleText, Message;
-        internal string[] Items;
-        internal View View;
-        internal EventHandler<DialogClickEventArgs> ItemsHandler;
-        internal (string Text, EventHandler<DialogClickEventArgs> Handler)? Positive, Negative;
-
-        private AlertDialog(Context context) : base(context) { }
-
-        /// <summary>Presses a button (-1 positive, -2 negative) or picks an item (0..), then dismisses the dialog.</summary>
-        internal void Click(int which)
-        {
-            var handler = which >= 0 ? ItemsHandler : which == -1 ? Positive?.Handler : Negative?.Handler;
-            handler?.Invoke(this, new DialogClickEventArgs(which));
-            Dismiss();
-        }
-
-        public class Builder : Java.Lang.Object
-        {
-            private readonly AlertDialog dialog;
-
-            public Builder(Context context) { dialog = new AlertDialog(context); }
-
-            public Builder SetTitle(string title) { dialog.TitleText = title; return this; }
-            public Builder SetMessage(string message) { dialog.Message = message; return this; }
-            public Builder SetCancelable(bool cancelable) { dialog.Cancelable = cancelable; return this; }
-            public Builder SetIcon(int iconId) => this;
-            public Builder SetView(View view) { dialog.View = view; return this; }
-
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
-            {
-                dialog.Items = items;
-                dialog.ItemsHandler = handler;
-                return this;
-            }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Positive = (text, handler); return this; }
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(dialog.Context.GetString(textId), handler);
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Negative = (text, handler); return this; }
-
-            public AlertDialog Create() => dialog;
-        }
+        public AlertDialog Create() => dialog;
     }
 }

@@ -1,16 +1,11 @@
 // Stand-in for Mono.Android's Android.OS, written only for what the app calls.
-namespace Android.OS
+namespace Android.OS;
+
+public sealed class Bundle : Java.Lang.Object { }
+
+public enum BuildVersionCodes { P = 28 }
+
+public static class Build
 {
-    public sealed class Bundle : Java.Lang.Object { }
-
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28 }
-
-    public static class Build
-    {
-        public static class VERSION
-        {
-            /// <summary>The stand-in phone runs Android 9.</summary>
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
-        }
-    }
+    public static class VERSION { public static BuildVersionCodes SdkInt => BuildVersionCodes.P; }
 }

@@ -1,9 +1,8 @@
 // Stand-in for Mono.Android's Android.Provider.Settings, written only for what the app calls.
-namespace Android.Provider
+namespace Android.Provider;
+
+public static class Settings
 {
-    public static class Settings
-    {
-        /// <summary>Started as an activity: shows the location settings screen, which turns location on.</summary>
-        public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-    }
+    // Started as an activity: shows the location settings screen, which turns location on.
+    public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
 }

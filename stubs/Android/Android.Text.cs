@@ -1,12 +1,6 @@
 // Stand-in for Mono.Android's Android.Text, written only for what the app calls.
 using System;
-using System.Collections.Generic;
 
-namespace Android.Text
-{
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text) { Text = text; }
-        public IEnumerable<char> Text { get; }
-    }
-}
+namespace Android.Text;
+
+public class TextChangedEventArgs : EventArgs { }

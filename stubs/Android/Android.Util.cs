@@ -1,22 +1,19 @@
 // Stand-in for Mono.Android's Android.Util, written only for what the app calls.
-namespace Android.Util
+namespace Android.Util;
+
+public enum DisplayMetricsDensity { Xxhigh = 480 }
+
+// A 1080 x 2160 screen at density 3; nothing is drawn.
+public class DisplayMetrics : Java.Lang.Object
 {
-    public enum DisplayMetricsDensity { Medium = 160, Xxhigh = 480 }
+    public float Density { get; set; } = 3f;
+    public float ScaledDensity { get; set; } = 3f;
+    public DisplayMetricsDensity DensityDpi { get; set; } = DisplayMetricsDensity.Xxhigh;
+    public int WidthPixels { get; set; } = 1080;
+}
 
-    /// <summary>A 1080 x 2160 screen at density 3; nothing is drawn.</summary>
-    public class DisplayMetrics : Java.Lang.Object
-    {
-        public float Density { get; set; } = 3f;
-        public float ScaledDensity { get; set; } = 3f;
-        public DisplayMetricsDensity DensityDpi { get; set; } = DisplayMetricsDensity.Xxhigh;
-        public int WidthPixels { get; set; } = 1080;
-        public int HeightPixels { get; set; } = 2160;
-    }
-
-    /// <summary>The attributes of a layout element.</summary>
-    public interface IAttributeSet
-    {
-        string GetAttributeValue(string namespaceURI, string name);
-        int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue);
-    }
+public interface IAttributeSet
+{
+    string GetAttributeValue(string namespaceURI, string name);
+    int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue);
 }

@@ -2,20 +2,17 @@
 using System;
 using Android.Runtime;
 
-namespace Java.Lang
-{
-    public class Object
-    {
-        public Object() { }
-        public Object(IntPtr handle, JniHandleOwnership transfer) { }
-    }
+namespace Java.Lang;
 
-    public sealed class String : Object
-    {
-        private readonly string value;
-        public String(string value) { this.value = value; }
-        public override string ToString() => value;
-        public override bool Equals(object obj) => obj is String s && s.value == value;
-        public override int GetHashCode() => value?.GetHashCode() ?? 0;
-    }
+public class Object
+{
+    public Object() { }
+    public Object(IntPtr handle, JniHandleOwnership transfer) { }
+}
+
+public sealed class String : Object
+{
+    readonly string value;
+    public String(string value) { this.value = value; }
+    public override string ToString() => value;
 }

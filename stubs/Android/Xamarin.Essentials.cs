@@ -1,0 +1,12 @@
+// Stand-in for the Android part of Xamarin.Essentials, written only for what the app calls.
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+
+namespace Xamarin.Essentials;
+
+public static class Platform
+{
+    public static void Init(Activity activity, Bundle bundle) { }
+    public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
+}
