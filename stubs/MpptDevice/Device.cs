@@ -62,7 +62,7 @@ public class Device : IDisposable
     {
         Listener = new TcpListener(Address, Port);
         Listener.Start();
-        WriteAir();
+        WriteAir(Password);
         _ = AcceptLoop(Listener);
     }
 
@@ -162,8 +162,9 @@ public class Device : IDisposable
                 case RebootRequest _:
                     if (PendingPassword != null)
                     {
+                        // 先写空中文件，Password改变时新密码已可连接
+                        WriteAir(PendingPassword);
                         (Password, PendingPassword) = (PendingPassword, null);
-                        WriteAir();
                     }
                     DropClients();
                     return null;
@@ -231,12 +232,12 @@ public class Device : IDisposable
     }
 
     // 空中文件：每行一个热点 SSID<TAB>密码<TAB>地址；只替换本机一行
-    void WriteAir()
+    void WriteAir(string password)
     {
         lock (AirLock)
         {
             var lines = File.Exists(AirFile) ? File.ReadAllLines(AirFile).ToList() : new List<string>();
-            var line = $"{Ssid}\t{Password}\t{Address}";
+            var line = $"{Ssid}\t{password}\t{Address}";
             int index = lines.FindIndex(l => l.Split('\t')[0] == Ssid);
             if (index >= 0) lines[index] = line;
             else lines.Add(line);
