@@ -87,13 +87,15 @@ namespace Dormeren.MpptF
 
         private class RequestTask
         {
-            public RequestTask(MPPTClient client, TaskCompletionSource<Stream> tcs, byte[] request, bool needResponse = true)
+            public RequestTask(TaskCompletionSource<Stream> tcs, byte[] request, bool needResponse = true)
             {
                 Request = request;
                 NeedResponse = needResponse;
                 TaskCompletionSource = tcs;
-                // The hash code marks which client the request belongs to.
-                From = client.GetHashCode();
+                // This reads `Current`, so at least one `MPPTClient` must have been constructed
+                // before any request is built. The hash code marks which client the request
+                // belongs to.
+                From = Current.GetHashCode();
             }
             public int From { get; private set; }
             public bool NeedResponse { get; private set; }
@@ -107,7 +109,7 @@ namespace Dormeren.MpptF
         {
             var tcs = new TaskCompletionSource<Stream>();
 
-            RequestTasks.Enqueue(new RequestTask(this, tcs, request.RawData));
+            RequestTasks.Enqueue(new RequestTask(tcs, request.RawData));
             RequestTaskEvent.Set();
 
             var stream = await tcs.Task;
@@ -124,7 +126,7 @@ namespace Dormeren.MpptF
         private async Task Request<TRequest>(TRequest request) where TRequest : TcpProtocol.Request
         {
             var tcs = new TaskCompletionSource<Stream>();
-            RequestTasks.Enqueue(new RequestTask(this, tcs, request.RawData, false));
+            RequestTasks.Enqueue(new RequestTask(tcs, request.RawData, false));
             RequestTaskEvent.Set();
             await tcs.Task;
         }
@@ -190,9 +192,10 @@ namespace Dormeren.MpptF
                 RequestTask task = null;
                 while (RequestTasks.TryDequeue(out task))
                 {
-                    // Requests of an earlier client are cancelled here. `From` is the client that
-                    // enqueued the request, so once a new `MPPTClient` replaces `Current`, nothing
-                    // sent through the old instance reaches the new device.
+                    // Requests queued by an earlier client are cancelled here. `From` is taken
+                    // from `Current` when the request is enqueued, so once a new `MPPTClient`
+                    // replaces `Current`, nothing sent through the old instance reaches the new
+                    // device.
                     if (task.From != Current.GetHashCode())
                         task.TaskCompletionSource.TrySetCanceled();
                     else

@@ -83,6 +83,7 @@ internal static class StandIn
     internal static WifiManager Wifi;
     internal static readonly LocationManager Location = new();
     internal static readonly List<Activity> Stack = new(); // bottom to top
+    static readonly HashSet<Activity> Stale = new(); // to be recreated when they come back into view
     internal static readonly List<object> Windows = new(); // dialogs and loading dialogs, the last on top
     internal static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> Receivers = new();
 
@@ -103,7 +104,7 @@ internal static class StandIn
     {
         Looper?.Stop();
         App = null;
-        Stack.Clear(); Windows.Clear(); Receivers.Clear(); TakeLog();
+        Stack.Clear(); Stale.Clear(); Windows.Clear(); Receivers.Clear(); TakeLog();
         SystemConfig = new Configuration { Locale = Locale.Default = new Locale("zh", "CN") };
         LocationOn = locationOn;
         SettingsShown = false;
@@ -166,16 +167,23 @@ internal static class StandIn
             Pause(top);
             if (top.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true) Destroy(top);
         }
+        Create(intent, Stack.Count);
+    }
+
+    // A new instance at this place on the stack: AttachBaseContext, OnCreate, OnResume, the menu.
+    static Activity Create(Intent intent, int index)
+    {
         var created = (Activity)Activator.CreateInstance(intent.Component);
         created.Intent = intent;
         created.Attach(new ContextImpl(SystemConfig));
         var label = intent.Component.GetCustomAttribute<ActivityAttribute>()?.Label;
         created.Title = ResourceTable.Ref(label) is int id ? created.GetString(id) : label;
-        Stack.Add(created);
+        Stack.Insert(index, created);
         created.Create();
-        if (created.Finishing) return;
+        if (created.Finishing) return created;
         created.Resume();
         created.OnCreateOptionsMenu(created.Menu);
+        return created;
     }
 
     internal static void Finish(Activity activity)
@@ -204,20 +212,34 @@ internal static class StandIn
         else top?.OnBackPressed();
     }
 
-    // The system language changes: the default locale, then the LOCALE_CHANGED broadcast.
+    // The system language changes, in Android's order: the configuration and the default locale, then
+    // each open activity is recreated with its intent in its place (the one in view now, the others
+    // when they come back into view), then the LOCALE_CHANGED broadcast.
     internal static void ChangeSystemLocale(Locale locale)
     {
         SystemConfig.Locale = Locale.Default = locale;
+        Stale.UnionWith(Stack);
+        if (Top != null && !SettingsShown) Resume(Top);
         var intent = new Intent(Intent.ActionLocaleChanged);
         foreach (var (receiver, filter, context) in Receivers.ToList()) if (filter.Action == intent.Action) receiver.OnReceive(context, intent);
     }
 
-    static void Resume(Activity activity) { if (!activity.Resumed && !activity.Finishing) activity.Resume(); }
+    static void Resume(Activity activity)
+    {
+        if (Stale.Remove(activity) && !activity.Finishing)
+        {
+            var index = Stack.IndexOf(activity);
+            Destroy(activity);
+            Create(activity.Intent, index);
+        }
+        else if (!activity.Resumed && !activity.Finishing) activity.Resume();
+    }
     static void Pause(Activity activity) { if (activity.Resumed) activity.Pause(); }
 
     static void Destroy(Activity activity)
     {
         if (!Stack.Remove(activity)) return;
+        Stale.Remove(activity);
         Pause(activity);
         activity.Finishing = true;
         lock (Windows) Windows.RemoveAll(w => Owner(w) == activity);

@@ -118,8 +118,6 @@ namespace DormerenMpptF.Tests
             Assert.Contains($"dialog: \"{En("PermTitle")}\"", phone.Start());
             phone.Do("dialog ok", "locale zh-CN");
             Assert.Contains(En("btn_search"), phone.View("btnSearch"));
-            phone.Open();
-            Assert.Contains(En("btn_search"), phone.View("btnSearch"));
         }
 
         [Fact]

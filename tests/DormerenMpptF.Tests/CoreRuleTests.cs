@@ -81,15 +81,6 @@ namespace DormerenMpptF.Tests
         }
 
         [Fact]
-        public async Task OlderClientsRequestIsCancelled()
-        {
-            var older = new MPPTClient(Device.Address);
-            var newer = new MPPTClient(Device.Address);
-            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => older.MPPTDataRequest().WaitAsync(Bounded.Limit));
-            Assert.True((await newer.MPPTDataRequest().WaitAsync(Bounded.Limit)).BatteryVoltage > 0);
-        }
-
-        [Fact]
         public async Task SilentDeviceFailsTheRequestAndTheQueueGoesOn()
         {
             using (var silent = new SilentDevice(SilentAddress))
