@@ -28,7 +28,6 @@ public class Application : ContextWrapper
 {
     internal readonly List<IActivityLifecycleCallbacks> Callbacks = new();
 
-    public Application() { }
     public Application(IntPtr javaReference, JniHandleOwnership transfer) { }
 
     public override Context ApplicationContext => this;

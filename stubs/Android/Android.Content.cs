@@ -64,7 +64,6 @@ public class Intent : Java.Lang.Object
     public const string ActionLocaleChanged = "android.intent.action.LOCALE_CHANGED";
     readonly Dictionary<string, string> extras = new();
 
-    public Intent() { }
     public Intent(string action) { Action = action; }
     public Intent(Context packageContext, Type type) { Component = type; }
 

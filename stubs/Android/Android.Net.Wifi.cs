@@ -15,7 +15,6 @@ public class WifiInfo : Java.Lang.Object
     // Quoted, as Android gives it ("\"MPPT3A01\""), or <unknown ssid>.
     public string SSID { get; internal set; }
     public string BSSID { get; internal set; }
-    public int IpAddress { get; internal set; }
     public int NetworkId { get; internal set; }
 }
 
@@ -55,7 +54,7 @@ public class WifiManager : Java.Lang.Object
     public IList<ScanResult> ScanResults => scanResults ?? (StartScan() ? scanResults : null);
 
     public WifiInfo ConnectionInfo => joined is var (ssid, gateway, id)
-        ? new WifiInfo { SSID = $"\"{ssid}\"", BSSID = "02:00:00:00:00:01", IpAddress = Phone(gateway), NetworkId = id }
+        ? new WifiInfo { SSID = $"\"{ssid}\"", BSSID = "02:00:00:00:00:01", NetworkId = id }
         : new WifiInfo { SSID = "<unknown ssid>", NetworkId = -1 };
 
     public DhcpInfo DhcpInfo => joined is var (_, gateway, _)

@@ -15,7 +15,6 @@ public enum ToastLength { Short = 0, Long = 1 }
 
 public class LinearLayout : ViewGroup
 {
-    public LinearLayout(Context context) : base(context) { }
     public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
     {
         if ((attrs as XmlAttributes)?.Android("orientation") == "vertical") Orientation = Orientation.Vertical;
@@ -165,7 +164,6 @@ public class Spinner : AdapterView
     ISpinnerAdapter adapter;
 
     public Spinner(Context context) : base(context) { }
-    public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
     public int SelectedItemPosition { get; private set; } = -1;
 
@@ -189,8 +187,6 @@ public class Toast : Java.Lang.Object
     readonly string text, kind;
 
     internal Toast(string text, string kind) { this.text = text; this.kind = kind; }
-
-    public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, null);
 
     public void Show() => StandIn.Log((kind == null ? "toast: " : $"toast({kind}): ") + text);
 }

@@ -1,14 +1,7 @@
 // Stand-in for Mono.Android's Java.Lang binding (Java objects as plain .NET objects), written only for what the app calls.
-using System;
-using Android.Runtime;
-
 namespace Java.Lang;
 
-public class Object
-{
-    public Object() { }
-    public Object(IntPtr handle, JniHandleOwnership transfer) { }
-}
+public class Object { }
 
 public sealed class String : Object
 {

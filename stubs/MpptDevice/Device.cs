@@ -150,8 +150,8 @@ public class Device : IDisposable
                     return Packet(CommandType.ControlResponse, 6,
                         (2, 1, (int)(LoadOn ? Switch.On : Switch.Off)), (3, 1, (int)(LoadOn ? Output.On : Output.Off)), (4, 1, DeviceAddress));
                 case ParamFixRequest f:
-                    // 设备也检查取值，不合法时保持原值
-                    if (Params.ContainsKey(f.ParamId) && f.ParamId.GetParameterValidator().CheckValue(f.Value))
+                    // 已有的参数保存收到的值
+                    if (Params.ContainsKey(f.ParamId))
                         Params[f.ParamId] = f.Value;
                     return ParamReply(f.ParamId);
                 case ParamQueryRequest q: return ParamReply(q.ParamId);

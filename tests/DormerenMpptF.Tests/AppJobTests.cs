@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Dormeren.MpptF;
 using Dormeren.MpptF.TcpProtocol.Command.Enum;
 using Dormeren.MpptF.TcpProtocol.Command.Parameters;
 using Xunit;
@@ -7,7 +8,7 @@ using static DormerenMpptF.Tests.Phone;
 
 namespace DormerenMpptF.Tests
 {
-    /// <summary>One test per app job (DESIGN.md, app 1-11), through the host program's commands.</summary>
+    /// <summary>One test per app job, through the host program's commands.</summary>
     public class AppJobTests
     {
         static IParameterType Option(ParamId id, int index) => ((ITypeParameter)id.GetParameterValidator()).ParameterTypes[index];
@@ -125,14 +126,15 @@ namespace DormerenMpptF.Tests
         {
             using var phone = new Phone();
             var device = phone.Stored("MPPT1A69", 69, mpptError: 0x22);
+            // the battery (12.4-14.6V) stays above the equalizing voltage: floating charge
+            Assert.True(new MPPTClient(device.Address).SetParamValue(ParamId.MPPTEqualizingChargingVoltage, 12).Wait(Bounded.Limit));
             phone.Connect();
             phone.Until(() => phone.View("state_on")?.EndsWith("disabled") == false, "load switch enabled");
             Assert.Null(phone.View("tabButtons"));
             Assert.Contains(S("pv_voltage"), phone.View("pvVoltageView"));
             Assert.Contains(S("battery_voltage"), phone.View("batteryVoltageView"));
             Assert.Contains($"\"{device.GetParam(ParamId.CommunicationAddress)}\"", phone.View("device_address"));
-            var states = new[] { "dongbu", "bulk_Charge", "constant_voltage", "equalizing", "float" };
-            Assert.Contains(states, s => phone.View("work_state").EndsWith($"\"{S("workstatus_" + s)}\""));
+            Assert.EndsWith($"\"{S("workstatus_float")}\"", phone.View("work_state"));
             Assert.Contains(S("mppt_battery_mistake"), phone.View("error"));
             Assert.Contains(S("mppt_shortcircuit"), phone.View("error"));
             Assert.DoesNotContain(S("mppt_no_battery_voltage"), phone.View("error"));

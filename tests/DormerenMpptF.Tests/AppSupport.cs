@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Xml.Linq;
 using AndroidHost;
 using Xunit;
@@ -21,9 +20,8 @@ namespace DormerenMpptF.Tests
 
         public Phone()
         {
-            Environment.SetEnvironmentVariable("MPPTF_AIR", AirFile);
+            DeviceFixture.SeedAir(AirFile);
             Environment.SetEnvironmentVariable("MPPTF_DATA", Path.Combine(Folder, "data"));
-            File.WriteAllText(AirFile, DeviceFixture.OtherLine + "\n");
         }
 
         public string AirFile => Path.Combine(Folder, "air.txt");
@@ -31,9 +29,8 @@ namespace DormerenMpptF.Tests
         /// <summary>A device on 127.0.0.{host}, password 12345678, in the air.</summary>
         public MpptDevice.Device Device(string ssid, int host, int mpptError = 0, int invError = 0)
         {
-            var device = new MpptDevice.Device(ssid, "12345678", IPAddress.Parse("127.0.0." + host), mpptError, invError);
+            var device = DeviceFixture.StartDevice(ssid, "127.0.0." + host, mpptError, invError);
             Devices.Add(device);
-            device.Start();
             return device;
         }
 

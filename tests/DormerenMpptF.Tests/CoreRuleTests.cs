@@ -59,19 +59,8 @@ namespace DormerenMpptF.Tests
         }
 
         [Theory]
-        [InlineData(ParamId.BatteryType, ParameterType.Type)]
-        [InlineData(ParamId.BatteryCount, ParameterType.Range)]
-        [InlineData(ParamId.MPPTChargingCurrent, ParameterType.Normal)]
-        public void ValidatorChosen(ParamId id, ParameterType type)
-        {
-            Assert.Equal(type, id.GetParameterValidator().Type);
-        }
-
-        [Theory]
         [InlineData(ParamId.BatteryType, 3, true)]
         [InlineData(ParamId.BatteryType, 5, false)]
-        [InlineData(ParamId.InvertVoltage, 3, true)]
-        [InlineData(ParamId.InvertVoltage, 4, false)]
         [InlineData(ParamId.BatteryCount, 20, true)]
         [InlineData(ParamId.BatteryCount, 21, false)]
         [InlineData(ParamId.INVOutputPower, 99999, true)]

@@ -21,15 +21,26 @@ namespace DormerenMpptF.Tests
         public readonly string Folder = Directory.CreateTempSubdirectory("mpptf-tests-").FullName;
         public readonly MpptDevice.Device Device;
 
-        protected DeviceFixture(string ssid, string address, int mpptError = 0, int invError = 0)
+        protected DeviceFixture(string ssid, string address)
         {
-            Environment.SetEnvironmentVariable("MPPTF_AIR", AirFile);
-            File.WriteAllText(AirFile, OtherLine + "\n");
-            Device = new MpptDevice.Device(ssid, "12345678", IPAddress.Parse(address), mpptError, invError);
-            Device.Start();
+            SeedAir(Path.Combine(Folder, "air.txt"));
+            Device = StartDevice(ssid, address);
         }
 
-        public string AirFile => Path.Combine(Folder, "air.txt");
+        /// <summary>Points MPPTF_AIR at the file, which then holds only another hotspot's line.</summary>
+        public static void SeedAir(string airFile)
+        {
+            Environment.SetEnvironmentVariable("MPPTF_AIR", airFile);
+            File.WriteAllText(airFile, OtherLine + "\n");
+        }
+
+        /// <summary>A started device on the address, password 12345678: it writes its line into the air.</summary>
+        public static MpptDevice.Device StartDevice(string ssid, string address, int mpptError = 0, int invError = 0)
+        {
+            var device = new MpptDevice.Device(ssid, "12345678", IPAddress.Parse(address), mpptError, invError);
+            device.Start();
+            return device;
+        }
 
         public void Dispose()
         {
@@ -72,15 +83,5 @@ namespace DormerenMpptF.Tests
         /// <summary>Waits for the task to end (whatever its outcome) or fails the test after the limit.</summary>
         public static async Task Ended(Task task) =>
             Assert.Same(task, await Task.WhenAny(task, Task.Delay(Limit)));
-
-        public static async Task Until(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow + Limit;
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < end, "condition not met in time");
-                await Task.Delay(20);
-            }
-        }
     }
 }
