@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Dormeren.MpptF;
 using Dormeren.MpptF.TcpProtocol.Command.Enum;
 using Dormeren.MpptF.TcpProtocol.Command.Parameters;
@@ -122,12 +123,12 @@ namespace DormerenMpptF.Tests
         }
 
         [Fact]
-        public void Job08_ControllerData_Faults_LoadSwitch()
+        public async Task Job08_ControllerData_Faults_LoadSwitch()
         {
             using var phone = new Phone();
             var device = phone.Stored("MPPT1A69", 69, mpptError: 0x22);
             // the battery (12.4-14.6V) stays above the equalizing voltage: floating charge
-            Assert.True(new MPPTClient(device.Address).SetParamValue(ParamId.MPPTEqualizingChargingVoltage, 12).Wait(Bounded.Limit));
+            await new MPPTClient(device.Address).SetParamValue(ParamId.MPPTEqualizingChargingVoltage, 12).WaitAsync(Bounded.Limit);
             phone.Connect();
             phone.Until(() => phone.View("state_on")?.EndsWith("disabled") == false, "load switch enabled");
             Assert.Null(phone.View("tabButtons"));
