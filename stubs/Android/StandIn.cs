@@ -171,7 +171,7 @@ internal static class StandIn
     }
 
     // A new instance at this place on the stack: AttachBaseContext, OnCreate, OnResume, the menu.
-    static Activity Create(Intent intent, int index)
+    static void Create(Intent intent, int index)
     {
         var created = (Activity)Activator.CreateInstance(intent.Component);
         created.Intent = intent;
@@ -180,10 +180,9 @@ internal static class StandIn
         created.Title = ResourceTable.Ref(label) is int id ? created.GetString(id) : label;
         Stack.Insert(index, created);
         created.Create();
-        if (created.Finishing) return created;
+        if (created.Finishing) return;
         created.Resume();
         created.OnCreateOptionsMenu(created.Menu);
-        return created;
     }
 
     internal static void Finish(Activity activity)
