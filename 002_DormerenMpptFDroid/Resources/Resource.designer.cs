@@ -414,6 +414,8 @@ namespace Dormeren.MpptF.Droid
 			public const int param_single_stop_voltage = 2131755122;
 			// aapt resource value: 0x7F100073
 			public const int param_single_recovery_voltage = 2131755123;
+			// aapt resource value: 0x7F100074
+			public const int promp_search_failed = 2131755124;
 		}
 		public partial class Style
 		{

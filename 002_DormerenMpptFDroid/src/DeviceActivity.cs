@@ -223,10 +223,10 @@ namespace Dormeren.MpptF.Droid
             ConnectToWiFi(current).ContinueWith(task =>
             {
                 // A faulted connection attempt is treated like a failed one, staying on this
-                // screen.
+                // screen. The continuation runs on a pool thread, so Goto is posted to the UI thread.
                 if (task.IsCompletedSuccessfully && task.Result == true)
                 {
-                    Goto();
+                    RunOnUiThread(() => Goto());
                 }
             }).ConfigureAwait(false);
         }
@@ -277,6 +277,7 @@ namespace Dormeren.MpptF.Droid
             }
             catch (System.Exception)
             {
+                Utils.ShowFailed(this, GetString(Resource.String.promp_search_failed), ToastLength.Short);
             }
             // Dismissed after the try so the loading dialog closes even when the scan throws.
             loading.Dismiss();
@@ -300,8 +301,8 @@ namespace Dormeren.MpptF.Droid
             }
             var pLayoutParams = listView.LayoutParameters;
             // Rows plus dividers between them, e.g. 3 rows of 48 px with 1 px dividers give 146
-            // px.
-            pLayoutParams.Height = totalHeight + (listView.DividerHeight * (pAdapter.Count - 1));
+            // px; an empty list gets 0.
+            pLayoutParams.Height = totalHeight + (listView.DividerHeight * System.Math.Max(pAdapter.Count - 1, 0));
             listView.LayoutParameters = pLayoutParams;
         }
 

@@ -56,16 +56,18 @@ namespace Dormeren.MpptF.Droid
         public static LoadingDialogDismissTask ShowLoading(this Activity context, string text, bool cancelable = false)
         {
             LoadingDialog dialog = null;
+            // From a worker thread the dialog is made later on the UI thread, so the task gets it then.
+            var task = new LoadingDialogDismissTask(null, context);
             context.RunOnUiThread(() =>
             {
-                dialog = new LoadingDialog(context);
+                dialog = task.Dialog = new LoadingDialog(context);
                 dialog.SetLoadingText(text);
                 // Intercepting Back is the inverse of cancelable. When cancelable is false, Back
                 // cannot dismiss the spinner.
                 dialog.SetInterceptBack(!cancelable);
                 dialog.Show();
             });
-            return new LoadingDialogDismissTask(dialog, context);
+            return task;
         }
 
         /// <summary>
@@ -143,6 +145,7 @@ namespace Dormeren.MpptF.Droid
             var v = LayoutInflater.From(context).Inflate(Resource.Layout.propmt_view, null, false);
             var editor = v.FindViewById<EditText>(Resource.Id.editor);
             editor.Hint = placeHolder;
+            editor.Text = defaultValue;
             builder.SetView(v);
             builder.SetCancelable(cancelable);
             builder.SetPositiveButton(Resource.String.Confirm, (o, e) =>
@@ -194,7 +197,7 @@ namespace Dormeren.MpptF.Droid
 
         public class LoadingDialogDismissTask
         {
-            private readonly LoadingDialog Dialog;
+            internal LoadingDialog Dialog;
             private readonly Activity Activity;
 
             internal LoadingDialogDismissTask(LoadingDialog dialog, Activity activity)

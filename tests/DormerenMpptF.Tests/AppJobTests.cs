@@ -184,19 +184,20 @@ namespace DormerenMpptF.Tests
             Assert.Equal("EditText \"24\"", phone.Field("input_equalize_charging_time"));
             Assert.EndsWith("disabled", phone.View("button_submit"));
 
-            phone.Do("type input_float_voltage 14.2", "pick input_system_identification 3");
+            // 16.06 x 1000 falls just below 16060 in binary: it must still reach the device as 16.06
+            phone.Do("type input_float_voltage 16.06", "pick input_system_identification 3");
             Assert.DoesNotContain("disabled", phone.View("button_submit"));
             var confirm = phone.Do("tap button_submit");
             Assert.Contains($"dialog: \"{S("msg_parameters_sumbit_confirm")}\"", confirm);
-            Assert.Contains(S("msg_parameters_sumbit_HasChangedValueAItem", S("param_floating_voltage"), "14.2", "V"), confirm);
+            Assert.Contains(S("msg_parameters_sumbit_HasChangedValueAItem", S("param_floating_voltage"), "16.06", "V"), confirm);
             Assert.Contains(S("msg_parameters_sumbit_HasChangedValueAItem", S("param_battery_type"), Option(ParamId.BatteryType, 3).Label, ""), confirm);
             Assert.DoesNotContain(S("param_output_time"), confirm.Substring(confirm.IndexOf("dialog:")));
 
             phone.Until(S("msg_parameters_sumbit_sucess"), "dialog ok");
-            Assert.Equal(14.2, device.GetParam(ParamId.MPPTFloatingChargingVoltage), 3);
+            Assert.Equal(16.06, device.GetParam(ParamId.MPPTFloatingChargingVoltage), 3);
             Assert.Equal(Option(ParamId.BatteryType, 3).Value, device.GetParam(ParamId.BatteryType));
             Assert.Equal(24, device.GetParam(ParamId.OutputTime));
-            Assert.Equal("EditText \"14.2\"", phone.Field("input_float_voltage"));
+            Assert.Equal("EditText \"16.06\"", phone.Field("input_float_voltage"));
             Assert.EndsWith("disabled", phone.View("button_submit"));
         }
 

@@ -45,10 +45,12 @@ namespace DormerenMpptF.Tests
             using var phone = new Phone();
             var device = phone.Stored("MPPT1A76", 76);
             phone.Parameters();
-            // BatteryCount (1-20) comes before OutputTime in the page's order
-            phone.Do("type input_return_limit_voltage 25", "type input_equalize_charging_time 12", "tap button_submit");
+            // BatteryCount (1-20) comes before OutputTime in the page's order; no value is negative
+            phone.Do("type input_return_limit_voltage 25", "type input_over_discharge_voltage -1", "type input_equalize_charging_time 12", "tap button_submit");
             var shown = phone.Until(S("msg_parameters_sumbit_sucess"), "dialog ok");
             Assert.Contains(S("msg_parameter_setting_update_fail", S("param_battery_count")), shown);
+            Assert.Contains(S("msg_parameter_setting_update_fail", S("param_undervoltage")), shown);
+            Assert.Equal(10.8, device.GetParam(ParamId.UndervoltageProtectionVoltage));
             Assert.DoesNotContain(S("msg_parameter_setting_update_fail", S("param_output_time")), shown);
             Assert.Equal(1, device.GetParam(ParamId.BatteryCount));
             Assert.Equal(12, device.GetParam(ParamId.OutputTime));

@@ -48,12 +48,12 @@ namespace Dormeren.MpptF.Device
         /// </summary>
         public DeviceInfo(string ssid)
         {
-            // Only SSIDs starting with "MPPT" are parsed. For any other name the Type stays NoCPU
-            // and the Id stays null.
-            if (ssid.StartsWith("MPPT"))
+            // Only SSIDs starting with "MPPT" and longer than it are parsed. For any other name
+            // the Type stays NoCPU and the Id stays null.
+            if (ssid.StartsWith("MPPT") && ssid.Length > 4)
             {
                 // The fifth character is the device type digit and the rest is the Id: "MPPT3ABC"
-                // gives MPPTINV with Id "ABC". An SSID exactly "MPPT" throws here.
+                // gives MPPTINV with Id "ABC".
                 if (int.TryParse(ssid.Substring(4, 1), out int type))
                 {
                     // A digit from 4 to 9 leaves the type as NoCPU but still takes the Id.

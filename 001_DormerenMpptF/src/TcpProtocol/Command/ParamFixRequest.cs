@@ -26,11 +26,11 @@ namespace Dormeren.MpptF.TcpProtocol.Command
                 // Validation comes from the attributes on the ParamId, so ParamId must be set (by
                 // the base constructor) before Value.
                 var f = this.ParamId.GetParameterValidator();
-                if (f != null && !f.CheckValue(value))
+                if (value < 0 || f != null && !f.CheckValue(value))
                     throw new ArgumentOutOfRangeException(nameof(value), value, $"输入数值超过了数值的定义范围，请参照提示重新输入");
-                // The value is scaled to thousandths and truncated toward zero: 13.8 becomes
-                // 13800, and a negative input does not fit a uint.
-                WriteUInt((uint)(value * 1000), 3, 4, true);
+                // The value is scaled to thousandths and rounded: 13.8 becomes 13800. A negative
+                // input does not fit a uint, so it is refused above.
+                WriteUInt((uint)Math.Round(value * 1000), 3, 4, true);
             }
         }
     }

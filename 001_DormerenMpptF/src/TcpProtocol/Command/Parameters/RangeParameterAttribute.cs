@@ -25,10 +25,10 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
 
         public bool CheckValue(double value)
         {
-            // In integer mode the value is truncated first, so 24.9 passes a maximum of 24;
+            // In integer mode the value must also be whole, so 24.9 fails a maximum of 24;
             // otherwise the comparison is exact.
             if (IsInterger)
-                return (int)value >= MinValue && (int)value <= MaxValue;
+                return value == (int)value && value >= MinValue && value <= MaxValue;
             else
                 return value >= MinValue && value <= MaxValue;
         }

@@ -19,9 +19,9 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
 
         public bool CheckValue(double value)
         {
-            // The value is truncated to int before comparing, so 1.9 matches option 1. With no
+            // The value must equal an option exactly, so 1.9 matches no option. With no
             // options, every value is rejected.
-            return ParameterTypes?.Any(t => t.Value == (int)value) ?? false;
+            return ParameterTypes?.Any(t => t.Value == value) ?? false;
         }
     }
 }
