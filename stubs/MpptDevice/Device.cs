@@ -1,6 +1,6 @@
 // Stand-in for the solar charge controller / inverter device (a device is not rebuilt): it answers
 // the TCP protocol of MPPTClient from its own state. Written from the core's packet classes
-// (001_DormerenMpptF/src/TcpProtocol): 0xAA header, type byte, little-endian fields, checksum.
+// (DormerenMpptF/src/TcpProtocol): 0xAA header, type byte, little-endian fields, checksum.
 using System;
 using System.Collections.Generic;
 using System.IO;
