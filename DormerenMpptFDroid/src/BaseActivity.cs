@@ -18,8 +18,8 @@ namespace Dormeren.MpptF.Droid
         /// Captured once from the first activity and shared by all of them; zero means "not yet
         /// captured".
         /// </summary>
-        private static float sRoncompatDennsity;
-        private static float sRoncompatScaledDensity;
+        private static float sNoncompatDensity;
+        private static float sNoncompatScaledDensity;
         protected override void AttachBaseContext(Context @base)
         {
             // Wrapping the base context here applies the saved language before any resources are
@@ -33,10 +33,10 @@ namespace Dormeren.MpptF.Droid
             DisplayMetrics displayMetrics = application.Resources.DisplayMetrics;
             // Only the first call records the device's real density; later calls would otherwise
             // read back the values this method already overwrote.
-            if (sRoncompatDennsity == 0)
+            if (sNoncompatDensity == 0)
             {
-                sRoncompatDennsity = displayMetrics.Density;
-                sRoncompatScaledDensity = displayMetrics.ScaledDensity;
+                sNoncompatDensity = displayMetrics.Density;
+                sNoncompatScaledDensity = displayMetrics.ScaledDensity;
                 // 监听字体修改
                 application.RegisterComponentCallbacks(new ComponentCallbacks((sender, newConfig) =>
                 {
@@ -44,7 +44,7 @@ namespace Dormeren.MpptF.Droid
                     // scaling follows the setting while layout density stays fixed.
                     if (newConfig != null && newConfig.FontScale > 0)
                     {
-                        sRoncompatScaledDensity = application.Resources.DisplayMetrics.ScaledDensity;
+                        sNoncompatScaledDensity = application.Resources.DisplayMetrics.ScaledDensity;
                     }
                 }));
             }
@@ -54,7 +54,7 @@ namespace Dormeren.MpptF.Droid
             var targetDensity = displayMetrics.WidthPixels / /*width*/360f;
             // Keeps the user's font scale ratio, e.g. original 2.75/2.5 = 1.1 times the new
             // density of 3.0 gives 3.3.
-            var targetScaledDensity = targetDensity * (sRoncompatScaledDensity / sRoncompatDennsity);
+            var targetScaledDensity = targetDensity * (sNoncompatScaledDensity / sNoncompatDensity);
             // 160 is the baseline DPI for density 1.0, so density 3.0 maps to 480.
             var targetDensityDpi = (int)(160 * targetDensity);
 

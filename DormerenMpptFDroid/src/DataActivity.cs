@@ -14,7 +14,7 @@ namespace Dormeren.MpptF.Droid
     {
         public const string Param_DeviceName = "DeviceName";
         private string DeviceSSID { get; set; }
-        private Dormeren.MpptF.Device.DeviceInfo DeviceName { get; set; }
+        private Dormeren.MpptF.Device.DeviceInfo DeviceInfo { get; set; }
         private Components.ViewPager ViewPager { get; set; }
         private FragmentPagerAdapter<DataFragment> Adapter { get; set; }
         private TabButtons TabButtons { get; set; }
@@ -25,13 +25,13 @@ namespace Dormeren.MpptF.Droid
 
             SetContentView(Resource.Layout.data_activity_content);
             DeviceSSID = Intent.GetStringExtra(Param_DeviceName);
-            DeviceName = new Dormeren.MpptF.Device.DeviceInfo(DeviceSSID);
+            DeviceInfo = new Dormeren.MpptF.Device.DeviceInfo(DeviceSSID);
             Title = GetString(Resource.String.title_data);
             // Only appends the id when the SSID yielded one, so an unnamed device keeps the plain
             // title.
-            if (!string.IsNullOrWhiteSpace(DeviceName?.Id))
+            if (!string.IsNullOrWhiteSpace(DeviceInfo?.Id))
             {
-                Title += $"({DeviceName.Id})";
+                Title += $"({DeviceInfo.Id})";
             }
 
             ViewPager = FindViewById<Components.ViewPager>(Resource.Id.viewPage);
@@ -40,18 +40,18 @@ namespace Dormeren.MpptF.Droid
             var fragments = new List<DataFragment>();
             // Type is a flag set; a combined device gets both fragments, MPPT first, which fixes
             // the tab order the index-based code below relies on.
-            if ((DeviceName.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.OnlyMPPT) > 0)
+            if ((DeviceInfo.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.OnlyMPPT) > 0)
             {
                 fragments.Add(new MPPTDataFragment());
             }
 
-            if ((DeviceName.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.OnlyINV) > 0)
+            if ((DeviceInfo.Type & Dormeren.MpptF.Device.DeviceInfo.DeviceType.OnlyINV) > 0)
             {
                 fragments.Add(new INVDataFragment());
             }
 
             // The tab bar only makes sense with two pages, so any single-type device hides it.
-            if (DeviceName.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.MPPTINV)
+            if (DeviceInfo.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.MPPTINV)
             {
                 TabButtons.Visibility = Android.Views.ViewStates.Gone;
             }

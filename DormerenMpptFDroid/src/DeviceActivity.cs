@@ -150,7 +150,7 @@ namespace Dormeren.MpptF.Droid
         private void ListNew_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             var current = ListNew.Adapter.GetItem(e.Position)?.JavaCast<Java.Lang.String>()?.ToString();
-            Utils.ShowPropmt(this, GetString(Resource.String.dlg_input_password), GetString(Resource.String.txt_default_password), GetString(Resource.String.wifi_password), GetString(Resource.String.btn_ok), (password, ev) =>
+            Utils.ShowPrompt(this, GetString(Resource.String.dlg_input_password), GetString(Resource.String.txt_default_password), GetString(Resource.String.wifi_password), GetString(Resource.String.btn_ok), (password, ev) =>
             {
                 // Wi-Fi passwords shorter than 8 characters are rejected before being stored.
                 if (!string.IsNullOrWhiteSpace(password) && password.Length >= 8)
@@ -198,7 +198,7 @@ namespace Dormeren.MpptF.Droid
                     var device = WiFiService.GetDeviceInfos().FirstOrDefault(d => d.SSID == current);
                     if (device != null)
                     {
-                        Utils.ShowPropmt(this, GetString(Resource.String.dlg_input_password), GetString(Resource.String.txt_default_password), GetString(Resource.String.wifi_password), GetString(Resource.String.btn_ok), (password, ev) =>
+                        Utils.ShowPrompt(this, GetString(Resource.String.dlg_input_password), GetString(Resource.String.txt_default_password), GetString(Resource.String.wifi_password), GetString(Resource.String.btn_ok), (password, ev) =>
                         {
                             if (!string.IsNullOrWhiteSpace(password) && password.Length >= 8)
                             {
@@ -310,20 +310,20 @@ namespace Dormeren.MpptF.Droid
         {
             if (WiFiService.IsWiFiAvailable)
             {
-                var wIFiNetworkInfo = WiFiService.CurrentWiFiConnection;
+                var wifiNetworkInfo = WiFiService.CurrentWiFiConnection;
                 // A client is only created when none exists or the gateway changed; the
                 // constructor is relied on to become Current.
-                if (MPPTClient.Current == null || !MPPTClient.Current.DeviceIP.Equals(wIFiNetworkInfo.Gateway))
+                if (MPPTClient.Current == null || !MPPTClient.Current.DeviceIP.Equals(wifiNetworkInfo.Gateway))
                 {
-                    new MPPTClient(wIFiNetworkInfo.Gateway);
+                    new MPPTClient(wifiNetworkInfo.Gateway);
                 }
 
-                var deviceName = new Dormeren.MpptF.Device.DeviceInfo(wIFiNetworkInfo.SSID);
+                var deviceInfo = new Dormeren.MpptF.Device.DeviceInfo(wifiNetworkInfo.SSID);
                 // Only SSIDs that parse to a known device type open the data screen.
-                if (deviceName.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.NoCPU)
+                if (deviceInfo.Type != Dormeren.MpptF.Device.DeviceInfo.DeviceType.NoCPU)
                 {
                     var intent = new Intent(this, typeof(DataActivity));
-                    intent.PutExtra(DataActivity.Param_DeviceName, wIFiNetworkInfo.SSID);
+                    intent.PutExtra(DataActivity.Param_DeviceName, wifiNetworkInfo.SSID);
                     StartActivity(intent);
                 }
                 else
@@ -380,13 +380,12 @@ namespace Dormeren.MpptF.Droid
 
         async Task ResetPassword(string ssid, string password)
         {
-            var connect1 = await ConnectToWiFi(ssid);
-            if (connect1)
+            if (await ConnectToWiFi(ssid))
             {
-                var wIFiNetworkInfo = WiFiService.CurrentWiFiConnection;
-                if (MPPTClient.Current == null || !MPPTClient.Current.DeviceIP.Equals(wIFiNetworkInfo.Gateway))
+                var wifiNetworkInfo = WiFiService.CurrentWiFiConnection;
+                if (MPPTClient.Current == null || !MPPTClient.Current.DeviceIP.Equals(wifiNetworkInfo.Gateway))
                 {
-                    new MPPTClient(wIFiNetworkInfo.Gateway);
+                    new MPPTClient(wifiNetworkInfo.Gateway);
                 }
 
                 try

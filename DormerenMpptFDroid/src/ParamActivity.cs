@@ -10,11 +10,11 @@ namespace Dormeren.MpptF.Droid
     [Activity(Label = "@string/param_activity", Theme = "@style/AppTheme", ResizeableActivity = true)]
     public class ParamActivity : BaseActivity
     {
-        // Deivce SSID
+        // Device SSID
         public const string Param_DeviceName = "DeviceName";
 
         private string DeviceSSID { get; set; }
-        private DeviceInfo DeviceName { get; set; }
+        private DeviceInfo DeviceInfo { get; set; }
         private Components.ViewPager ViewPager { get; set; }
         private TabButtons TabButtons { get; set; }
         private FragmentPagerAdapter<SettingFragment> Adapter { get; set; }
@@ -26,15 +26,14 @@ namespace Dormeren.MpptF.Droid
             SetContentView(Resource.Layout.layout_param_fragment);
 
             DeviceSSID = Intent.GetStringExtra(Param_DeviceName);
-            DeviceName = new DeviceInfo(DeviceSSID);
+            DeviceInfo = new DeviceInfo(DeviceSSID);
             Title = GetString(Resource.String.main_menu_param);
 
             // The device id is added to the title only when present, for example
             // "Parameters(ABC123)".
-            if (!string.IsNullOrWhiteSpace(DeviceName?.Id))
+            if (!string.IsNullOrWhiteSpace(DeviceInfo?.Id))
             {
-                var mppt_parma = SupportActionBar.Title + "(" + DeviceName.Id + ")";
-                Title = mppt_parma;
+                Title = SupportActionBar.Title + "(" + DeviceInfo.Id + ")";
             }
 
             ViewPager = FindViewById<Components.ViewPager>(Resource.Id.ParamPager);
@@ -43,19 +42,19 @@ namespace Dormeren.MpptF.Droid
             var views = new List<SettingFragment>();
             // Type is a flag set; a device with both flags gets the charger page first and the
             // inverter page second.
-            if ((DeviceName.Type & DeviceInfo.DeviceType.OnlyMPPT) > 0)
+            if ((DeviceInfo.Type & DeviceInfo.DeviceType.OnlyMPPT) > 0)
             {
                 views.Add(new MPPTParameterSettingFragment());
             }
 
-            if ((DeviceName.Type & DeviceInfo.DeviceType.OnlyINV) > 0)
+            if ((DeviceInfo.Type & DeviceInfo.DeviceType.OnlyINV) > 0)
             {
                 views.Add(new INVParameterSettingFragment());
             }
 
             // The tab switch is only useful with two pages, so it is hidden for a single-type
             // device.
-            if (DeviceName.Type != DeviceInfo.DeviceType.MPPTINV)
+            if (DeviceInfo.Type != DeviceInfo.DeviceType.MPPTINV)
             {
                 TabButtons.Visibility = Android.Views.ViewStates.Gone;
             }

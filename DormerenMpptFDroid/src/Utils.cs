@@ -130,7 +130,7 @@ namespace Dormeren.MpptF.Droid
             dialog.Window.Attributes = para;
         }
 
-        public static void ShowPropmt(this Activity context
+        public static void ShowPrompt(this Activity context
             , string title, string message, string placeHolder
             , string positiveLabel, Action<string, DialogClickEventArgs> positiveTask
             , string negativeLabel, EventHandler<DialogClickEventArgs> negativeTask

@@ -44,7 +44,7 @@ namespace Dormeren.MpptF.Droid.Components
         /// <summary>
         /// 把当前值写入设备，超出范围时抛出ArgumentOutOfRangeException
         /// </summary>
-        Task UpdateToDeivce();
+        Task UpdateToDevice();
     }
 
     /// <summary>
@@ -100,6 +100,6 @@ namespace Dormeren.MpptF.Droid.Components
             }
         }
 
-        public Task UpdateToDeivce() => MPPTClient.Current.SetParamValue(ParamId.Value, Value.Value);
+        public Task UpdateToDevice() => MPPTClient.Current.SetParamValue(ParamId.Value, Value.Value);
     }
 }

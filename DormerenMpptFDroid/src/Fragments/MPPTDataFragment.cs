@@ -34,7 +34,7 @@ namespace Dormeren.MpptF.Droid.Fragments
         public float ChargingCurrent { set { ChargingCurrentView.Current = value; } }
         public float PVVoltage { set { PVVoltageView.Current = value; } }
         public float Power { set { PowerView.Current = value; } }
-        public float Temperatrue { set { TextViews[Resource.Id.temperature].Text = value.ToString("0.#") + "℃"; } }
+        public float Temperature { set { TextViews[Resource.Id.temperature].Text = value.ToString("0.#") + "℃"; } }
         public uint TotalEnergy { set { TextViews[Resource.Id.totalEnergy].Text = $"{value}kwh"; } }
         public float LoadCurrent { set { TextViews[Resource.Id.loadCurrent].Text = value.ToString("0.#") + "A"; } }
         /// <summary>
@@ -144,7 +144,7 @@ namespace Dormeren.MpptF.Droid.Fragments
             LoadCurrent = r.LoadCurrent;
             Power = r.Power;
             PVVoltage = r.PVVoltage;
-            Temperatrue = r.Temperatrue;
+            Temperature = r.Temperature;
             TotalEnergy = r.TotalEnergy;
             WorkState = r.WorkState;
             // Runs after the readings are set, so a failed state query leaves new readings with

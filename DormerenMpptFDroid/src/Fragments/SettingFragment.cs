@@ -66,7 +66,7 @@ namespace Dormeren.MpptF.Droid.Fragments
             {
                 OnSubmitting = true;
                 var dialog = Utils.ShowLoading(this.Activity, GetString(Resource.String.msg_waiting_please), false);
-                SumbitParameterValues().ContinueWith((t) =>
+                SubmitParameterValues().ContinueWith((t) =>
                 {
                     OnSubmitting = false;
                     dialog.Dismiss();
@@ -135,7 +135,7 @@ namespace Dormeren.MpptF.Droid.Fragments
         /// Returns true only if the user confirms in the dialog; false if the user cancels or
         /// nothing has changed.
         /// </summary>
-        protected async Task<bool> SumbitParameterValues()
+        protected async Task<bool> SubmitParameterValues()
         {
             List<IParameterInput> updateList = new List<IParameterInput>();
             StringBuilder changedContent = new StringBuilder();
@@ -168,7 +168,7 @@ namespace Dormeren.MpptF.Droid.Fragments
                         {
                             try
                             {
-                                await input.UpdateToDeivce();
+                                await input.UpdateToDevice();
                                 // The edit mark is removed only when the write succeeds, so failed
                                 // parameters stay pending and the button stays enabled.
                                 ChangedValues.Remove(input.ParamId.Value);

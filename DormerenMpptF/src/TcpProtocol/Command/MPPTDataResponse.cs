@@ -39,7 +39,7 @@ namespace Dormeren.MpptF.TcpProtocol.Command
         /// The temperature is read as a signed value, so readings below zero survive; a raw 0xFFF6
         /// gives -1.0.
         /// </summary>
-        public float Temperatrue => ((float)ReadInt(10, 2, true)) / 10;
+        public float Temperature => ((float)ReadInt(10, 2, true)) / 10;
         /// <summary>
         /// 以0.1kWh为单位
         /// </summary>

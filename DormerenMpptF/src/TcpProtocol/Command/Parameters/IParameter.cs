@@ -29,7 +29,7 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
         /// <summary>
         /// 参数是否为整数
         /// </summary>
-        bool IsInterger { get; }
+        bool IsInteger { get; }
         /// <summary>
         /// 检查某值是否符合参数的定义
         /// </summary>

@@ -8,7 +8,7 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
     class NormalParameterAttribute : Attribute, IParameter
     {
         public ParameterType Type => ParameterType.Normal;
-        public bool IsInterger { get; set; }
+        public bool IsInteger { get; set; }
 
         public bool CheckValue(double value)
         {

@@ -10,24 +10,24 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
     {
         public readonly int MaxValue;
         public readonly int MinValue;
-        public readonly bool IsInterger = true;
+        public readonly bool IsInteger = true;
 
-        public RangeParameterAttribute(int MinValue, int MaxValue, bool IsInterger = true)
+        public RangeParameterAttribute(int MinValue, int MaxValue, bool IsInteger = true)
         {
             this.MaxValue = MaxValue;
             this.MinValue = MinValue;
-            this.IsInterger = IsInterger;
+            this.IsInteger = IsInteger;
         }
 
         public ParameterType Type => ParameterType.Range;
 
-        bool IParameter.IsInterger => IsInterger;
+        bool IParameter.IsInteger => IsInteger;
 
         public bool CheckValue(double value)
         {
             // In integer mode the value must also be whole, so 24.9 fails a maximum of 24;
             // otherwise the comparison is exact.
-            if (IsInterger)
+            if (IsInteger)
                 return value == (int)value && value >= MinValue && value <= MaxValue;
             else
                 return value >= MinValue && value <= MaxValue;

@@ -15,7 +15,7 @@ namespace Dormeren.MpptF.TcpProtocol.Command.Parameters
         }
 
         public ParameterType Type => ParameterType.Type;
-        bool IParameter.IsInterger => true;
+        bool IParameter.IsInteger => true;
 
         public bool CheckValue(double value)
         {
