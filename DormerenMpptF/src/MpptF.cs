@@ -351,7 +351,7 @@ namespace Dormeren.MpptF
                 public Enum.SwitchParam Switch
                 {
                     get => (Enum.SwitchParam)ReadUInt(2, 1, true);
-                    set => WriteUInt((uint)(int)value, 2, 1, true);
+                    set => WriteUInt((uint)value, 2, 1, true);
                 }
                 /// <summary>
                 /// 输出选择
@@ -359,7 +359,7 @@ namespace Dormeren.MpptF
                 public Enum.Output Output
                 {
                     get => (Enum.Output)ReadUInt(3, 1, true);
-                    set => WriteUInt((uint)(int)value, 3, 1, true);
+                    set => WriteUInt((uint)value, 3, 1, true);
                 }
                 /// <summary>
                 /// 设备485地址

@@ -26,7 +26,7 @@ namespace Dormeren.MpptF.Droid
             {
                 // Any other broadcast reaching this receiver is ignored; only a system locale
                 // change is handled.
-                if (!"android.intent.action.LOCALE_CHANGED".Equals(intent.Action))
+                if (!Intent.ActionLocaleChanged.Equals(intent.Action))
                 {
                     return;
                 }
@@ -127,7 +127,7 @@ namespace Dormeren.MpptF.Droid
             editor.PutString(COUNTRY, locale.Country);
             // Locale.Script exists only from API 21, so older devices store language and country
             // alone.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 editor.PutString(SCRIPT, locale.Script);
             }
@@ -144,7 +144,7 @@ namespace Dormeren.MpptF.Droid
             // With nothing saved, each part falls back to Locale.Default, so a first run yields
             // the current default.
             var locale = new Locale(GetAppLanguage(context), GetAppCountry(context));
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 // The builder adds the script, so for example Chinese written in Hans and in Hant
                 // stay distinct.
@@ -170,7 +170,7 @@ namespace Dormeren.MpptF.Droid
         }
         private static string GetAppScript(Context context)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 var sp = context.GetSharedPreferences(TAG, FileCreationMode.Private);
                 return sp.GetString(SCRIPT, Locale.Default.Script);

@@ -40,7 +40,7 @@ namespace Dormeren.MpptF.TcpProtocol.Command
                 // password text.
                 base.RawData = value.Take(this.Length).ToArray();
                 if (value.Length > this.Length)
-                    this.Password = Encoding.ASCII.GetString(value.Skip(6).ToArray());
+                    this.Password = Encoding.ASCII.GetString(value.Skip(this.Length).ToArray());
                 else
                     this.Password = null;
             }
